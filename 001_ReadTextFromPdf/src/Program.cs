@@ -1,0 +1,52 @@
+using iTextSharp.text.pdf;
+using iTextSharp.text.pdf.parser;
+using System;
+using System.IO;
+using System.Text;
+
+namespace ReadTextFromPdf
+{
+	class Program
+	{
+		static void Main(string[] args)
+		{
+			foreach (var filename in args)
+			{
+				if (!File.Exists(filename))
+				{
+					// Returning ends the whole run, so later paths are never processed.
+					return;
+				}
+
+				var content = ReadPdfFile(filename);
+				// The output name keeps the original extension, for example "a.pdf" becomes
+				// "a.pdf.txt".
+				File.WriteAllText(filename + ".txt", content);
+			}
+		}
+		
+		public static string ReadPdfFile(string fileName)
+		{
+			StringBuilder sb = new StringBuilder();
+
+			PdfReader pdfReader = new PdfReader(fileName);
+			// PdfReader numbers pages from 1, so the loop runs to NumberOfPages inclusive.
+			for (int page = 1; page <= pdfReader.NumberOfPages; page++)
+			{
+				// A fresh strategy is made for each page because it accumulates text across calls.
+				ITextExtractionStrategy its = new SimpleTextExtractionStrategy();
+
+				var pdfText = PdfTextExtractor.GetTextFromPage(pdfReader, page, its);
+				var utf8 = Encoding.UTF8;
+				var asciiText = Encoding.Default.GetBytes(pdfText);
+				var uTF8Text = Encoding.Convert(Encoding.Default, Encoding.UTF8, asciiText);
+				var utf8Text = utf8.GetString(uTF8Text);
+
+				sb.Append(utf8Text);
+			}
+			pdfReader.Close();
+
+			return sb.ToString();
+		}
+	}
+}
