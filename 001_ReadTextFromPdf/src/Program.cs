@@ -14,8 +14,8 @@ namespace ReadTextFromPdf
 			{
 				if (!File.Exists(filename))
 				{
-					// Returning ends the whole run, so later paths are never processed.
-					return;
+					// A missing path is skipped and the run goes on with the next one.
+					continue;
 				}
 
 				var content = ReadPdfFile(filename);

@@ -88,6 +88,12 @@ namespace Dravilor.Osgb.Client.Net
                         UploadPdfWithTc(url, tc, hizmetAltId, sonuc, filePath).Wait();
                     }
                     break;
+                case "TarayiciAc":
+                    if (args.Length == 3)
+                    {
+                        TarayiciAc(int.Parse(args[2]));
+                    }
+                    break;
                 default:
                     break;
             }
@@ -220,11 +226,11 @@ namespace Dravilor.Osgb.Client.Net
                 var frmTarayici = new frmTarayici();
                 frmTarayici.ShowDialog();
 
-                // A PDF is built only when at least one page arrived. Any exception, including
-                // from the dialog, is swallowed.
+                // A PDF is built only when at least one page arrived, and written to <Id>.pdf in
+                // the working directory. Any exception, including from the dialog, is swallowed.
                 if (frmTarayici.myImages != null && frmTarayici.myImages.Count > 0)
                 {
-                    TarayiciProcess.CreatePdf(frmTarayici.myImages);
+                    File.WriteAllBytes(Id + ".pdf", TarayiciProcess.CreatePdf(frmTarayici.myImages));
                 }
             }
             catch (Exception)
