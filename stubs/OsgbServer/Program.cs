@@ -1,7 +1,9 @@
 // Stand-in for the clinic's web server, which can't be had here: only the four endpoints that
 // Dravilor.Osgb.Client posts to. Each prints one line with what it got; an upload is saved
 // under uploads/ in the working directory with its file name. A missing value gets 400.
-var app = WebApplication.Create(args);
+var builder = WebApplication.CreateBuilder(args);
+builder.Logging.AddFilter("Microsoft.AspNetCore", LogLevel.Warning);
+var app = builder.Build();
 
 app.MapPost("/api/LabSonuc", (HttpRequest request) => Keep(request, false, "BarkodNo", "HizmetAltId", "Sonuc"));
 app.MapPost("/api/LabSonucForAnaHizmet", (HttpRequest request) => Keep(request, false, "BarkodNo", "HizmetId", "Sonuc"));
