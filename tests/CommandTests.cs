@@ -71,6 +71,14 @@ namespace Tests
         }
 
         [Fact]
+        public void ACommandWithTheWrongArgumentCountSendsNothing()
+        {
+            Assert.False(Send(HttpStatusCode.OK, "", "LabSonuc B1 11"));
+
+            Assert.DoesNotContain("StatusCode", Log);
+        }
+
+        [Fact]
         public void UploadOfAMissingFileLogsTheErrorAndSendsNothing()
         {
             Assert.False(Send(HttpStatusCode.OK, "", "UploadPdf B1 missing.pdf"));

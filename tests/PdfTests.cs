@@ -28,12 +28,6 @@ namespace Tests
             File.WriteAllBytes(path, builder.Build());
         }
 
-        static int PageCount(byte[] pdf)
-        {
-            using (var document = PdfDocument.Open(pdf))
-                return document.NumberOfPages;
-        }
-
         [Fact]
         public void ReadTextFromPdfWritesEachPdfsTextAndSkipsAMissingPath()
         {
@@ -57,7 +51,13 @@ namespace Tests
 
             var pdf = TarayiciProcess.CreatePdf(new List<Image> { new Bitmap(40, 60), new Bitmap(60, 40) });
 
-            Assert.Equal(2, PageCount(pdf));
+            using (var document = PdfDocument.Open(pdf))
+            {
+                Assert.Equal(2, document.NumberOfPages);
+                // Scaled to fit A4 with its aspect ratio kept, at the bottom-left corner.
+                var bounds = document.GetPage(1).GetImages().Single().Bounds;
+                Assert.Equal(new[] { 0, 0, 561, 842 }, new[] { bounds.Left, bounds.Bottom, bounds.Width, bounds.Height }.Select(v => (int)Math.Round(v)));
+            }
             Assert.Equal(before, pdfsNearAssembly());
         }
 
@@ -77,7 +77,8 @@ namespace Tests
                 Environment.SetEnvironmentVariable("SCANNER_PAGES", null);
             }
 
-            Assert.Equal(2, PageCount(File.ReadAllBytes("7.pdf")));
+            using (var document = PdfDocument.Open("7.pdf"))
+                Assert.Equal(2, document.NumberOfPages);
         }
     }
 }
