@@ -42,6 +42,19 @@ namespace Tests
         }
 
         [Fact]
+        public void ReadTextFromPdfKeepsCharactersOutsideTheSystemCodePage()
+        {
+            WritePdf("c.pdf", new[] { "Kırmızı" });
+
+            // Under the C locale the system code page is ASCII, as on a machine with no locale set.
+            var start = new System.Diagnostics.ProcessStartInfo("mono", "\"" + new Uri(typeof(ReadTextFromPdf.Program).Assembly.CodeBase).LocalPath + "\" c.pdf") { UseShellExecute = false };
+            start.EnvironmentVariables["LANG"] = start.EnvironmentVariables["LC_ALL"] = "C";
+            System.Diagnostics.Process.Start(start).WaitForExit();
+
+            Assert.Equal("Kırmızı", File.ReadAllText("c.pdf.txt"));
+        }
+
+        [Fact]
         public void CreatePdfGivesAPagePerImageAndLeavesNoTemporaryFile()
         {
             var assemblyFolder = Path.GetDirectoryName(typeof(TarayiciProcess).Assembly.Location);

@@ -38,8 +38,8 @@ namespace ReadTextFromPdf
 
 				var pdfText = PdfTextExtractor.GetTextFromPage(pdfReader, page, its);
 				var utf8 = Encoding.UTF8;
-				var asciiText = Encoding.Default.GetBytes(pdfText);
-				var uTF8Text = Encoding.Convert(Encoding.Default, Encoding.UTF8, asciiText);
+				var asciiText = utf8.GetBytes(pdfText);
+				var uTF8Text = Encoding.Convert(utf8, Encoding.UTF8, asciiText);
 				var utf8Text = utf8.GetString(uTF8Text);
 
 				sb.Append(utf8Text);

@@ -71,10 +71,10 @@ namespace Dravilor.Osgb.Client.Net
                     if (args.Length >= 4)
                     {
                         string barkodNo = args[2];
-                        string hizmetAltId = args[3];
+                        string filePath = args[3];
                         // The fifth argument is optional and defaults to an empty string.
-                        string filePath = args.Length > 4 ? args[4] : "";
-                        UploadPdf(url, barkodNo, hizmetAltId, filePath).Wait();
+                        string sonuc = args.Length > 4 ? args[4] : "";
+                        UploadPdf(url, barkodNo, filePath, sonuc).Wait();
                     }
                     break;
                 case "UploadPdfWithTc":
@@ -82,10 +82,10 @@ namespace Dravilor.Osgb.Client.Net
                     {
                         string tc = args[2];
                         string hizmetAltId = args[3];
-                        string sonuc = args[4];
+                        string filePath = args[4];
                         // The sixth argument is optional and defaults to an empty string.
-                        string filePath = args.Length > 5 ? args[5] : "";
-                        UploadPdfWithTc(url, tc, hizmetAltId, sonuc, filePath).Wait();
+                        string sonuc = args.Length > 5 ? args[5] : "";
+                        UploadPdfWithTc(url, tc, hizmetAltId, filePath, sonuc).Wait();
                     }
                     break;
                 case "TarayiciAc":
@@ -159,7 +159,7 @@ namespace Dravilor.Osgb.Client.Net
                         { new StreamContent(fileStream), "formFile", Path.GetFileName(filePath) }
                     })
             {
-                var response = await httpClient.PostAsync("/api/UploadPdf?barkodNo=" + barkodNo + "&sonuc=" + sonuc, content);
+                var response = await httpClient.PostAsync("/api/UploadPdf?barkodNo=" + Uri.EscapeDataString(barkodNo) + "&sonuc=" + Uri.EscapeDataString(sonuc), content);
                 SetLog(string.Format("StatusCode:: {0}", response.StatusCode), false);
                 if (response.StatusCode != System.Net.HttpStatusCode.OK)
                 {
@@ -177,7 +177,7 @@ namespace Dravilor.Osgb.Client.Net
                         { new StreamContent(fileStream), "formFile", Path.GetFileName(filePath) }
                     })
             {
-                var response = await httpClient.PostAsync("/api/UploadPdfWithTc?tc=" + tc + "&hizmet=" + hizmet + "&sonuc=" + sonuc, content);
+                var response = await httpClient.PostAsync("/api/UploadPdfWithTc?tc=" + Uri.EscapeDataString(tc) + "&hizmet=" + Uri.EscapeDataString(hizmet) + "&sonuc=" + Uri.EscapeDataString(sonuc), content);
                 SetLog(string.Format("StatusCode:: {0}", response.StatusCode), false);
                 if (response.StatusCode != System.Net.HttpStatusCode.OK)
                 {
@@ -232,6 +232,7 @@ namespace Dravilor.Osgb.Client.Net
                 {
                     File.WriteAllBytes(Id + ".pdf", TarayiciProcess.CreatePdf(frmTarayici.myImages));
                 }
+                frmTarayici.Dispose();
             }
             catch (Exception)
             {

@@ -43,7 +43,7 @@ namespace Dravilor.Osgb.Client.Net
                     this.Close();
                 });
             }
-            catch (Exception) { }
+            catch (Exception ex) { MessageBox.Show(ex.Message); }
         }
 
 
