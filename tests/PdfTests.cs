@@ -57,7 +57,7 @@ namespace Tests
         [Fact]
         public void CreatePdfGivesAPagePerImageAndLeavesNoTemporaryFile()
         {
-            var assemblyFolder = Path.GetDirectoryName(typeof(TarayiciProcess).Assembly.Location);
+            var assemblyFolder = Path.GetDirectoryName(new Uri(typeof(TarayiciProcess).Assembly.CodeBase).LocalPath);
             Func<string[]> pdfsNearAssembly = () => Directory.GetFiles(assemblyFolder, "*.pdf")
                 .Concat(Directory.GetFiles(Path.GetDirectoryName(assemblyFolder), "*.pdf")).ToArray();
             var before = pdfsNearAssembly();
