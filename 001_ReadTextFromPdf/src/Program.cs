@@ -37,12 +37,8 @@ namespace ReadTextFromPdf
 				ITextExtractionStrategy its = new SimpleTextExtractionStrategy();
 
 				var pdfText = PdfTextExtractor.GetTextFromPage(pdfReader, page, its);
-				var utf8 = Encoding.UTF8;
-				var asciiText = utf8.GetBytes(pdfText);
-				var uTF8Text = Encoding.Convert(utf8, Encoding.UTF8, asciiText);
-				var utf8Text = utf8.GetString(uTF8Text);
 
-				sb.Append(utf8Text);
+				sb.Append(pdfText);
 			}
 			pdfReader.Close();
 
