@@ -119,7 +119,7 @@ namespace Dravilor.Osgb.Client.Net
                 {
                     string Res = await response.Content.ReadAsStringAsync();
                     string erMesaj = "Barkod:" + barkodNo + " hizmetAltId:" + hizmetAltId + " Response:" + Res;
-                    SetLog((erMesaj),false);
+                    SetLog(erMesaj, false);
                 }
             }
         }
@@ -140,7 +140,7 @@ namespace Dravilor.Osgb.Client.Net
                 {
                     string Res = await response.Content.ReadAsStringAsync();
                     string erMesaj = "Barkod:" + barkodNo + " hizmetId:" + hizmetId + " Response:" + Res;
-                    SetLog((erMesaj),false);
+                    SetLog(erMesaj, false);
                 }
             }
         }
