@@ -36,7 +36,7 @@ namespace Dravilor.Osgb.Client.Net
                 });
                 // Closing here ends the caller's ShowDialog, so the caller reads myImages only
                 // after the scan is finished.
-                _twain.ScanningComplete += new EventHandler<ScanningCompleteEventArgs>((e, ad) =>
+                _twain.ScanningComplete += new EventHandler<ScanningCompleteEventArgs>((sender, args) =>
                 {
 
                     this.Enabled = true;
