@@ -6,6 +6,7 @@ using System.Drawing.Imaging;
 using System.IO;
 using System.Linq;
 using UglyToad.PdfPig;
+using UglyToad.PdfPig.Content;
 using UglyToad.PdfPig.Core;
 using UglyToad.PdfPig.Fonts.Standard14Fonts;
 using UglyToad.PdfPig.Writer;
@@ -21,7 +22,7 @@ namespace Tests
             var font = builder.AddStandard14Font(Standard14Font.Helvetica);
             foreach (var lines in pages)
             {
-                var page = builder.AddPage(595, 842);
+                var page = builder.AddPage(PageSize.A4);
                 for (int i = 0; i < lines.Length; i++)
                     page.AddText(lines[i], 12, new PdfPoint(50, 700 - 20 * i), font);
             }
